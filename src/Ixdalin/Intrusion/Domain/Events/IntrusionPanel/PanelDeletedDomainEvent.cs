@@ -1,0 +1,7 @@
+namespace Ixdalin.Intrusion.Domain.Events.IntrusionPanel {
+    /// <summary>
+    /// A panel was deleted.
+    /// </summary>
+    public class PanelDeletedDomainEvent : DomainEvent {
+    }
+}
