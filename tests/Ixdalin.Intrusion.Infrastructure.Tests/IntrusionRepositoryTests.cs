@@ -124,6 +124,15 @@ namespace Ixdalin.Intrusion.Infrastructure.Tests {
             Assert.IsType<ArgumentException>(result.Exception);
             Assert.Equal(new[] { this._panelA, this._panelB }, this._repository.GetAll().Select(p => p.Id));
             this.AssertPublished();
+
+            // Without the queue in the container no Recorder can be made, so publishing throws.
+            var failing = new ServiceCollection()
+                .AddMediatR(cfg => cfg.RegisterServicesFromAssemblyContaining<IntrusionRepositoryTests>())
+                .BuildServiceProvider().GetRequiredService<IMediator>();
+            var repository = new IntrusionRepository(new IntrusionContext(failing, new Seeder(Panel(this._panelA))));
+            await repository.AddAsync(Panel(Guid.NewGuid(), "Dan"));
+            Assert.Equal(HttpStatusCode.InternalServerError, (await repository.UnitOfWork.SaveEntitiesAsync()).StatusCode);
+            Assert.Equal(new[] { this._panelA }, repository.GetAll().Select(p => p.Id));
         }
 
         [Fact]

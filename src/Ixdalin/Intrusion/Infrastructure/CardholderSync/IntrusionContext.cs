@@ -80,14 +80,18 @@ namespace Ixdalin.Intrusion.Infrastructure.CardholderSync
 
             try
             {
-                // ToList runs the lazy iterator now. SaveChangesAsync replaces the snapshot, and a
-                // diff evaluated after that would compare the panels with themselves.
-                domainEvents = CollectDomainEvents().ToList();
+                // ToList runs the lazy iterator now, under the lock that changes to Panels take.
+                // SaveChangesAsync replaces the snapshot, and a diff evaluated after that would
+                // compare the panels with themselves.
+                lock (Panels)
+                {
+                    domainEvents = CollectDomainEvents().ToList();
+                }
 
-                // The snapshot is replaced before publishing, so if publishing throws, the
-                // Rollback in the catch restores this new snapshot.
-                await SaveChangesAsync(cancellationToken);
+                // The snapshot is replaced only after publishing, so if publishing throws, the
+                // Rollback in the catch restores the last saved state.
                 await _mediator.PublishAsync(domainEvents);
+                await SaveChangesAsync(cancellationToken);
             }
             catch (Exception ex)
             {
@@ -95,8 +99,8 @@ namespace Ixdalin.Intrusion.Infrastructure.CardholderSync
                 return OperationResult.FailureResult(HttpStatusCode.InternalServerError, ex);
             }
 
-            // Events are cleared only after a successful save and publish. On failure they stay on
-            // the panels.
+            // Events are cleared only after a successful save and publish. On failure the
+            // Rollback has already replaced the panels with those of the last snapshot.
             ClearDomainEvents(domainEvents);
 
             return OperationResult.SuccessResult;

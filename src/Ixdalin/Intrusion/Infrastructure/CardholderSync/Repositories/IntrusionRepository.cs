@@ -52,7 +52,9 @@ namespace Ixdalin.Intrusion.Infrastructure.CardholderSync.Repositories {
                 // returned.
                 var p = (IntrusionPanel)panel.Clone();
                 p.NewPanel();
-                this._context.Panels.Add(p);
+                lock (this._context.Panels) {
+                    this._context.Panels.Add(p);
+                }
                 return Task.CompletedTask;
             });
             return panel;
@@ -101,7 +103,9 @@ namespace Ixdalin.Intrusion.Infrastructure.CardholderSync.Repositories {
                 var u = this._context.Panels.SingleOrDefault(p => p.Id == panelId);
 
                 if (u != null) {
-                    this._context.Panels.Remove(u);
+                    lock (this._context.Panels) {
+                        this._context.Panels.Remove(u);
+                    }
                 }
 
                 return Task.CompletedTask;
@@ -109,15 +113,18 @@ namespace Ixdalin.Intrusion.Infrastructure.CardholderSync.Repositories {
         }
 
         public Task<IntrusionPanel> GetAsync(Guid panelId) {
-            // Reads without taking the lock and returns a copy, so callers cannot change the
-            // stored panel.
+            // Reads without waiting for a write to finish and returns a copy, so callers cannot
+            // change the stored panel.
             var u = this.GetAll().FirstOrDefault(p => p.Id == panelId);
             return Task.FromResult(u == null ? null : (IntrusionPanel)u.Clone());
         }
 
         public IEnumerable<IntrusionPanel> GetAll() {
-            // Takes a snapshot list, so enumerating it is not affected by later adds or removes.
-            return this._context.Panels.ToList().AsQueryable();
+            // Takes a snapshot list under the lock that adds and removes take, so enumerating it
+            // is not affected by later adds or removes.
+            lock (this._context.Panels) {
+                return this._context.Panels.ToList().AsQueryable();
+            }
         }
 
         private async Task ExecutedInLockedScopeAsync(Func<Task> callback) {
