@@ -271,9 +271,9 @@ namespace Ixdalin.Intrusion.Infrastructure.CardholderSync
                 .ToDictionary(x => x.Key, y => y.ToList());
 
             // ToList iterates a copy of the panel list.
-            foreach (var context in Panels.ToList().Where(x => dictDomainEvents.ContainsKey(x.Id)))
+            foreach (var panel in Panels.ToList().Where(x => dictDomainEvents.ContainsKey(x.Id)))
             {
-                context.ClearDomainEvents();
+                panel.ClearDomainEvents();
             }
         }
 

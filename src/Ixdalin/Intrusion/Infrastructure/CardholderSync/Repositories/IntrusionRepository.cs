@@ -40,7 +40,7 @@ namespace Ixdalin.Intrusion.Infrastructure.CardholderSync.Repositories {
                 throw new ArgumentNullException(nameof(panel));
             }
 
-            await this.ExecutedInLockedScopeAsync(() => {
+            await this.ExecuteInLockedScopeAsync(() => {
                 // A panel whose Id is already stored is rejected with ArgumentException, and
                 // nothing is added.
                 var anyPanel = this._context.Panels.Any(x => x.Id == panel.Id);
@@ -65,7 +65,7 @@ namespace Ixdalin.Intrusion.Infrastructure.CardholderSync.Repositories {
                 throw new ArgumentNullException(nameof(panel));
             }
 
-            return this.ExecutedInLockedScopeAsync(() => {
+            return this.ExecuteInLockedScopeAsync(() => {
                 var p = this._context.Panels.FirstOrDefault(x => x.Id == panel.Id);
                 if (p == null) {
                     throw new ArgumentException(nameof(panel));
@@ -82,7 +82,7 @@ namespace Ixdalin.Intrusion.Infrastructure.CardholderSync.Repositories {
             }
 
             var result = false;
-            await this.ExecutedInLockedScopeAsync(() => {
+            await this.ExecuteInLockedScopeAsync(() => {
                 var p = this._context.Panels.FirstOrDefault(x => x.Id == panel.Id);
 
                 if (p == null) {
@@ -98,13 +98,13 @@ namespace Ixdalin.Intrusion.Infrastructure.CardholderSync.Repositories {
         }
 
         public Task DeleteAsync(Guid panelId) {
-            return this.ExecutedInLockedScopeAsync(() => {
+            return this.ExecuteInLockedScopeAsync(() => {
                 // A missing Id is ignored, so deleting twice does not throw.
-                var u = this._context.Panels.SingleOrDefault(p => p.Id == panelId);
+                var panel = this._context.Panels.SingleOrDefault(p => p.Id == panelId);
 
-                if (u != null) {
+                if (panel != null) {
                     lock (this._context.Panels) {
-                        this._context.Panels.Remove(u);
+                        this._context.Panels.Remove(panel);
                     }
                 }
 
@@ -115,8 +115,8 @@ namespace Ixdalin.Intrusion.Infrastructure.CardholderSync.Repositories {
         public Task<IntrusionPanel> GetAsync(Guid panelId) {
             // Reads without waiting for a write to finish and returns a copy, so callers cannot
             // change the stored panel.
-            var u = this.GetAll().FirstOrDefault(p => p.Id == panelId);
-            return Task.FromResult(u == null ? null : (IntrusionPanel)u.Clone());
+            var panel = this.GetAll().FirstOrDefault(p => p.Id == panelId);
+            return Task.FromResult(panel == null ? null : (IntrusionPanel)panel.Clone());
         }
 
         public IEnumerable<IntrusionPanel> GetAll() {
@@ -127,7 +127,7 @@ namespace Ixdalin.Intrusion.Infrastructure.CardholderSync.Repositories {
             }
         }
 
-        private async Task ExecutedInLockedScopeAsync(Func<Task> callback) {
+        private async Task ExecuteInLockedScopeAsync(Func<Task> callback) {
             await this._lock.WaitAsync();
             try {
                 await callback.Invoke();
