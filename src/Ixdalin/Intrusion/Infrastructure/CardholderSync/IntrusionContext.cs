@@ -199,9 +199,7 @@ namespace Ixdalin.Intrusion.Infrastructure.CardholderSync
                 // panel-added event comes from this diff.
                 var snapshotPanelUsers = snapshot.FirstOrDefault(x => x.Id == panel.Id)?.Users ?? new List<IntrusionUser>();
 
-                var domainEvents = CollectDomainEvents(panel, panel.Users, snapshotPanelUsers);
-
-                foreach (var domainEvent in domainEvents)
+                foreach (var domainEvent in CollectDomainEvents(panel, panel.Users, snapshotPanelUsers))
                 {
                     yield return domainEvent;
                 }

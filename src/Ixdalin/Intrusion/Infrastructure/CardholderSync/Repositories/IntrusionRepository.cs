@@ -43,8 +43,7 @@ namespace Ixdalin.Intrusion.Infrastructure.CardholderSync.Repositories {
             await this.ExecuteInLockedScopeAsync(() => {
                 // A panel whose Id is already stored is rejected with ArgumentException, and
                 // nothing is added.
-                var anyPanel = this._context.Panels.Any(x => x.Id == panel.Id);
-                if (anyPanel) {
+                if (this._context.Panels.Any(x => x.Id == panel.Id)) {
                     throw new ArgumentException(nameof(panel));
                 }
 
